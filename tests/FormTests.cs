@@ -25,26 +25,38 @@ namespace Sproeval.Tests
 		}
 
 		/// <summary>
-		/// Clicks a button of an open form; each message box it opens is closed, and its caption
-		/// and text are returned.
+		/// Starts a timer that hands each visible open form that matches to found.
 		/// </summary>
-		static List<string> Click(Form form, string button)
+		static Timer Watch(Func<Form, bool> matches, Action<Form> found)
 		{
-			List<string> boxes = new List<string>();
 			Timer timer = new Timer();
 			timer.Interval = 50;
 			timer.Tick += delegate
 			{
 				foreach(Form open in Application.OpenForms.Cast<Form>().ToList())
 				{
-					if(open.GetType().Name == "MessageBoxForm" && open.Visible)
+					if(open.Visible && matches(open))
 					{
-						boxes.Add(open.Text + ": " + Field<string>(open, "msgbox_text"));
-						open.Close();
+						found(open);
 					}
 				}
 			};
 			timer.Start();
+			return timer;
+		}
+
+		/// <summary>
+		/// Clicks a button of an open form; each message box it opens is closed, and its caption
+		/// and text are returned.
+		/// </summary>
+		static List<string> Click(Form form, string button)
+		{
+			List<string> boxes = new List<string>();
+			Timer timer = Watch(open => open.GetType().Name == "MessageBoxForm", open =>
+			{
+				boxes.Add(open.Text + ": " + Field<string>(open, "msgbox_text"));
+				open.Close();
+			});
 			Field<Button>(form, button).PerformClick();
 			timer.Dispose();
 			return boxes;
@@ -58,29 +70,21 @@ namespace Sproeval.Tests
 			Exception failure = new Exception(typeof(T).Name + " did not open");
 			MainForm main = new MainForm();
 			main.Show();
-			Timer timer = new Timer();
-			timer.Interval = 50;
-			timer.Tick += delegate
+			Timer timer = null;
+			timer = Watch(open => open is T, open =>
 			{
-				foreach(Form open in Application.OpenForms.Cast<Form>().ToList())
+				timer.Stop();
+				try
 				{
-					if(open is T && open.Visible)
-					{
-						timer.Stop();
-						try
-						{
-							failure = null;
-							script((T)open);
-						}
-						catch(Exception e)
-						{
-							failure = e;
-						}
-						open.Close();
-					}
+					failure = null;
+					script((T)open);
 				}
-			};
-			timer.Start();
+				catch(Exception e)
+				{
+					failure = e;
+				}
+				open.Close();
+			});
 			Field<Button>(main, button).PerformClick();
 			timer.Dispose();
 			main.Close();
