@@ -15,7 +15,7 @@ namespace Sproeval
 		/// Each server record is 34 bytes, so 340 bytes hold 10 records (10 × 34). This matches the
 		/// 1 to 10 limit on the server count.
 		/// </summary>
-		public const int NSPRO_MAX__BUFFER_SIZE = 340;			//Maximum buffer size
+		public const int NSPRO_MAX_BUFFER_SIZE = 340;			//Maximum buffer size
 		public const int NSPRO_STRUCT_SIZE      = 34;			//Buffer size of the structure NSPRO_SERVER_INFO
 
 		private System.Windows.Forms.Label label1;
@@ -27,7 +27,7 @@ namespace Sproeval
 		private System.Windows.Forms.Label label4;
 		private System.Windows.Forms.ComboBox C_oServers;
 		private System.Windows.Forms.Button EXECUTEBtn;
-		private System.Windows.Forms.Button CANECLBtn;
+		private System.Windows.Forms.Button CANCELBtn;
 		/// <summary>
 		/// Required designer variable.
 		/// </summary>
@@ -64,7 +64,7 @@ namespace Sproeval
 		private void InitializeComponent()
 		{
             System.Resources.ResourceManager resources = new System.Resources.ResourceManager(typeof(EnumServer));
-            this.CANECLBtn = new System.Windows.Forms.Button();
+            this.CANCELBtn = new System.Windows.Forms.Button();
             this.comboBox1 = new System.Windows.Forms.ComboBox();
             this.C_oServers = new System.Windows.Forms.ComboBox();
             this.E_i_NumServers = new System.Windows.Forms.TextBox();
@@ -76,14 +76,14 @@ namespace Sproeval
             this.E_iDevID = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             // 
-            // CANECLBtn
+            // CANCELBtn
             // 
-            this.CANECLBtn.Location = new System.Drawing.Point(320, 160);
-            this.CANECLBtn.Name = "CANECLBtn";
-            this.CANECLBtn.Size = new System.Drawing.Size(75, 25);
-            this.CANECLBtn.TabIndex = 5;
-            this.CANECLBtn.Text = "Cancel";
-            this.CANECLBtn.Click += new System.EventHandler(this.CANECLBtn_Click);
+            this.CANCELBtn.Location = new System.Drawing.Point(320, 160);
+            this.CANCELBtn.Name = "CANCELBtn";
+            this.CANCELBtn.Size = new System.Drawing.Size(75, 25);
+            this.CANCELBtn.TabIndex = 5;
+            this.CANCELBtn.Text = "Cancel";
+            this.CANCELBtn.Click += new System.EventHandler(this.CANCELBtn_Click);
             // 
             // comboBox1
             // 
@@ -169,7 +169,7 @@ namespace Sproeval
             // 
             this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
             this.ClientSize = new System.Drawing.Size(402, 191);
-            this.Controls.Add(this.CANECLBtn);
+            this.Controls.Add(this.CANCELBtn);
             this.Controls.Add(this.EXECUTEBtn);
             this.Controls.Add(this.C_oServers);
             this.Controls.Add(this.label4);
@@ -193,7 +193,7 @@ namespace Sproeval
 		}
 		#endregion
 
-		private void CANECLBtn_Click(object sender, System.EventArgs e)
+		private void CANCELBtn_Click(object sender, System.EventArgs e)
 		{
 			Close();		
 		}
@@ -202,10 +202,10 @@ namespace Sproeval
 		{
 			ushort	retCode = 0;
 			int		flag;		
-			ushort	ActualServers = 0;
+			ushort	DevID = 0;
 			ushort	MaxServers 	  = 0;
 			Superpro.NSPRO_SERVER_INFO SInfo = new Sproeval.Superpro.NSPRO_SERVER_INFO();
-			byte[]  ServerInfo = new byte[NSPRO_MAX__BUFFER_SIZE];
+			byte[]  ServerInfo = new byte[NSPRO_MAX_BUFFER_SIZE];
 			int		ret 		= -1;
 			string  tempID		= "";
 			string  tempServers = "";
@@ -237,9 +237,8 @@ namespace Sproeval
 
 			//Validations of DevID
 			tempID = E_iDevID.Text;
-			// The developer ID is parsed as hex into ActualServers, which is what gets passed as
-			// the ID. Code 1 means empty, and codes 2 and 3 mean bad hex or length.
-			ret = MainForm.isValidData(tempID.Trim(), 4, ref ActualServers);
+			// Code 1 means empty, and codes 2 and 3 mean bad hex or length.
+			ret = MainForm.isValidData(tempID.Trim(), 4, ref DevID);
 			if(ret == 1)		
 			{
 				MessageBox.Show("Specify DeveloperID in input box to proceed.", "EnumServer", MessageBoxButtons.OK, MessageBoxIcon.Error);				
@@ -293,7 +292,7 @@ namespace Sproeval
 			}
 
 			//Enumerate all the server in subnet
-			retCode = MainForm.oSuperPro.RNBOsproEnumServer(flag, ActualServers, ServerInfo, ref MaxServers);
+			retCode = MainForm.oSuperPro.RNBOsproEnumServer(flag, DevID, ServerInfo, ref MaxServers);
 			
 			// MaxServers goes in as the requested count and, on success, holds the number of
 			// records returned. That number drives the loop and replaces the text box value.
