@@ -226,11 +226,11 @@ namespace Sproeval
 				// 2, index 2 sends 4. Reordering the combo items changes which flag is passed.
 				switch (flag)
 				{
-					case 0:		flag = 1;
+					case 0:		flag = Superpro.NSPRO_RET_ON_FIRST;
 						break;
-					case 1: 	flag = 2;
+					case 1: 	flag = Superpro.NSPRO_GET_ALL_SERVERS;
 						break;
-					case 2: 	flag = 4;
+					case 2: 	flag = Superpro.NSPRO_RET_ON_FIRST_AVAILABLE;
 						break;
 				}
 			}
