@@ -204,10 +204,9 @@ namespace Sproeval
 			int		flag;		
 			ushort	DevID = 0;
 			ushort	MaxServers 	  = 0;
-			Superpro.NSPRO_SERVER_INFO SInfo = new Sproeval.Superpro.NSPRO_SERVER_INFO();
+			Superpro.NSPRO_SERVER_INFO SInfo = new Superpro.NSPRO_SERVER_INFO();
 			byte[]  ServerInfo = new byte[NSPRO_MAX_BUFFER_SIZE];
 			int		ret 		= -1;
-			string  tempID		= "";
 			string  tempServers = "";
 			ASCIIEncoding encode = new ASCIIEncoding();
 
@@ -236,9 +235,8 @@ namespace Sproeval
 			}
 
 			//Validations of DevID
-			tempID = E_iDevID.Text;
 			// Code 1 means empty, and codes 2 and 3 mean bad hex or length.
-			ret = MainForm.isValidData(tempID.Trim(), 4, ref DevID);
+			ret = MainForm.isValidData(E_iDevID.Text.Trim(), 4, ref DevID);
 			if(ret == 1)		
 			{
 				MessageBox.Show("Specify DeveloperID in input box to proceed.", "EnumServer", MessageBoxButtons.OK, MessageBoxIcon.Error);				

@@ -402,18 +402,12 @@ namespace Sproeval
         {
             UInt16 status=0;
             UInt16 Id = 0;
-            string data = "";
             int i = -1;
             UInt32 capability;
             string strCapabilities = "";
-            byte[] readPasswd = new byte[30];
-            byte[] overwritePasswd = new byte[30];
-
-            // Get data entered in the respective controls.
-            data = KeyID.Text;
 
             // Check entered data.
-            i = MainForm.isValidData(data.Trim(),4,ref Id);
+            i = MainForm.isValidData(KeyID.Text.Trim(),4,ref Id);
             if(i == 1)
             {
                 MessageBox.Show("Specify DeveloperID in input box to proceed.", "GetKeyInfoEx");
@@ -441,10 +435,9 @@ namespace Sproeval
                 if(status == 0)
                 {
                     info.GetKeyInfo(keyInfo);
-                    // The field is cast to Int32 because Convert.ToString with a base has
-                    // overloads for byte, short, int and long only. The ID is written back in
-                    // upper-case hex, so the next press queries with the ID the key reported.
-                    KeyID.Text  = Convert.ToString((Int32)info.sproKeyMonitorInfo.devId, 16).ToUpper();
+                    // The ID is written back in upper-case hex, so the next press queries with
+                    // the ID the key reported.
+                    KeyID.Text  = Convert.ToString(info.sproKeyMonitorInfo.devId, 16).ToUpper();
                     tbxSerialNum.Text = Convert.ToString(info.sproKeyMonitorInfo.serialNum, 16).ToUpper();
 
                     capability = info.sproKeyMonitorInfo.capabilities;

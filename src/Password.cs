@@ -160,20 +160,18 @@ namespace Sproeval
 
 		private void OKBtn_Click(object sender, System.EventArgs e)
 		{
-			string tempWP = "";
 			string tempOW1 = "";
 			string tempOW2 = "";
 			int ret = -1;
 			int ret1 = -1;
 			int ret2 = -1;
 
-			tempWP = WP.Text;
 			tempOW1 = OW1.Text;
 			tempOW2 = OW2.Text;
 
 			// The write password is always checked first. Any error returns before the overwrite
 			// fields are looked at.
-			ret = MainForm.isValidData(tempWP.Trim(), 4, ref MainForm.WritePW);
+			ret = MainForm.isValidData(WP.Text.Trim(), 4, ref MainForm.WritePW);
 			if(ret == 1)
 			{
 				MessageBox.Show("Specify Write Password to proceed.", "Passwords", MessageBoxButtons.OK, MessageBoxIcon.Error);
